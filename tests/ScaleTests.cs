@@ -53,6 +53,10 @@ public class ScaleTests : IDisposable
         Assert.Equal(1234.5, new Scale().GetWeight());
         Send("@C\r\n");
         Expect(Scale, 0);
+        Scale.Stop();
+        Send("@B\r9\r\n");
+        Thread.Sleep(1000);
+        Assert.Equal(0, Scale.GetWeight());
     }
 
     [Fact]

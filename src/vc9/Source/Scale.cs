@@ -90,6 +90,10 @@ namespace ScaleMonitor
 
         public void InnerStop()
         {
+            if ((SerialPort != null) && SerialPort.IsOpen)
+            {
+                SerialPort.Close();
+            }
         }
 
         public void Stop()
