@@ -79,9 +79,7 @@ namespace ScaleMonitor
                     if (i!=-1)
                     {
                         ReadedString = ReadedString.Substring(i+2).Trim();
-                        double x;
-                        double.TryParse(ReadedString, NumberStyles.Number, new CultureInfo(1033), out x);
-                        Weight = x;
+                        double.TryParse(ReadedString, NumberStyles.Number, new CultureInfo(1033), out Weight);
                         ReadedString = null;
                     }
                 }
