@@ -3,12 +3,12 @@ using System.Threading;
 using ScaleMonitor;
 
 // Does what a COM client does: example PORT COUNT prints the weight once a second, COUNT times.
-IScale Scale = new Scale();
-Scale.COMPort = args[0];
-Scale.Start();
+IScale scale = new Scale();
+scale.COMPort = args[0];
+scale.Start();
 for (int i = 0; i < int.Parse(args[1]); i++)
 {
     Thread.Sleep(1000);
-    Console.WriteLine(Scale.GetWeight());
+    Console.WriteLine(scale.GetWeight());
 }
-Scale.Stop();
+scale.Stop();

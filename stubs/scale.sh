@@ -7,7 +7,7 @@ socat pty,rawer,link="$1" pty,rawer,link="$1.scale" &
 trap 'kill $!' EXIT
 sleep 1
 exec 3>"$1.scale"
-while read -r Line
+while read -r line
 do
-    if [ "$Line" = C ]; then printf '@C\r\n'; else printf '@B\r%s\r\n' "$Line"; fi >&3
+    if [ "$line" = C ]; then printf '@C\r\n'; else printf '@B\r%s\r\n' "$line"; fi >&3
 done

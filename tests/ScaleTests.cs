@@ -26,44 +26,44 @@ public class ScaleTests : IDisposable
         Socat.Kill();
     }
 
-    private void Send(string Frame)
+    private void Send(string frame)
     {
-        ScaleEnd.Write(Encoding.ASCII.GetBytes(Frame));
+        ScaleEnd.Write(Encoding.ASCII.GetBytes(frame));
         ScaleEnd.Flush();
     }
 
-    private static void Expect(IScale Scale, double Weight)
+    private static void Expect(IScale scale, double weight)
     {
-        SpinWait.SpinUntil(() => Scale.GetWeight() == Weight, 5000);
-        Assert.Equal(Weight, Scale.GetWeight());
+        SpinWait.SpinUntil(() => scale.GetWeight() == weight, 5000);
+        Assert.Equal(weight, scale.GetWeight());
     }
 
     [Fact]
     public void ReadsWeightsUntilStopped()
     {
-        IScale Scale = new Scale();
-        Scale.COMPort = Port;
-        Scale.Start();
+        IScale scale = new Scale();
+        scale.COMPort = Port;
+        scale.Start();
         Send("@B\r12.5\r\n");
-        Expect(Scale, 12.5);
+        Expect(scale, 12.5);
         Send("@B\r1,23");
         Thread.Sleep(300);
         Send("4.5\r\n");
-        Expect(Scale, 1234.5);
+        Expect(scale, 1234.5);
         Assert.Equal(1234.5, new Scale().GetWeight());
         Send("@C\r\n");
-        Expect(Scale, 0);
-        Scale.Stop();
+        Expect(scale, 0);
+        scale.Stop();
         Send("@B\r9\r\n");
         Thread.Sleep(1000);
-        Assert.Equal(0, Scale.GetWeight());
+        Assert.Equal(0, scale.GetWeight());
     }
 
     [Fact]
     public void StartOnMissingPortThrows()
     {
-        IScale Scale = new Scale();
-        Scale.COMPort = Port + ".missing";
-        Assert.Throws<UnauthorizedAccessException>(() => Scale.Start());
+        IScale scale = new Scale();
+        scale.COMPort = Port + ".missing";
+        Assert.Throws<UnauthorizedAccessException>(() => scale.Start());
     }
 }
